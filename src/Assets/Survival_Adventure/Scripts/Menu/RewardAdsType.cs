@@ -1,0 +1,8 @@
+/// <summary>
+/// what a reward video is shown for
+/// </summary>
+public enum RewardAdsType
+{
+    Revive,
+    Crystal
+}
