@@ -37,6 +37,7 @@ public static class Host
     {
         Out = output;
         Engine.Output = output;
+        Engine.Log = output;
         Scenes.Register();
         UnityEngine.SceneManagement.SceneManager.LoadScene("Loading");
         Engine.RunFor(1f);
@@ -296,7 +297,9 @@ public static class Host
             Out.WriteLine("no " + name + " ahead");
             return;
         }
-        player.transform.position = nearest.transform.position;
+        Vector3 position = player.transform.position;
+        position.x = nearest.transform.position.x;
+        player.transform.position = position;
         Collide(player, nearest);
     }
 
@@ -341,7 +344,7 @@ public static class Host
         }
         Out.WriteLine("  views: " + string.Join(", ", views));
         Out.WriteLine("  sounds: " + string.Join(", ", sounds));
-        if (Camera.main != null)
+        if (Camera.main != null && Camera.main.backgroundColor.a > 0f)
         {
             Out.WriteLine("  background: " + Camera.main.backgroundColor);
         }

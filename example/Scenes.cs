@@ -196,59 +196,66 @@ public static class Scenes
         return profile.gameObject;
     }
 
+    static T At<T>(Transform root, string path)
+    {
+        return root.Find(path).GetComponent<T>();
+    }
+
+    /// <summary>
+    /// the canvas first and the menu manager last: its Start hides the views after their own Start ran
+    /// </summary>
     static void MainMenu()
     {
         EventSystemObject();
         GameObject camera = Camera(new Vector3(0f, 5f, -20f));
-        camera.AddComponent<MenuCameraMove>();
-        MainMenuManager menu = camera.AddComponent<MainMenuManager>();
-        menu.Levels.Add(LevelProfilePrefab("Level_Spring", "MainMenu_LevelSpring", new Color(0.55f, 0.85f, 0.6f), false));
-        menu.Levels.Add(LevelProfilePrefab("Level_ColdSea", "MainMenu_LevelColdSea", new Color(0.55f, 0.75f, 0.95f), false));
-        menu.Levels.Add(LevelProfilePrefab("Level_Unknown", "MainMenu_LevelUnknown", new Color(0.6f, 0.6f, 0.6f), true));
-
+        MainMenuManager menu = null;
         Obj("AddCrystal", null).AddComponent<AddCrystal>();
 
         Transform canvas = Obj("Canvas", null).transform;
-        GameObject main = Obj("ViewMainMenu", canvas);
-        main.AddComponent<CanvasGroup>();
-        menu.TextTitle = Label("TextTitle", main.transform);
-        menu.TextLevelPercent = Label("TextLevelPercent", main.transform);
-        menu.TextDiamondCount = Label("TextDiamondCount", main.transform);
-        menu.TextCrownCount = Label("TextCrownCount", main.transform);
-        menu.ButtonGo = Btn("ButtonGo", main.transform, menu.OnStart);
-        menu.ButtonLeft = Btn("ButtonLeft", main.transform, menu.OnLeft);
-        menu.ButtonRight = Btn("ButtonRight", main.transform, menu.OnRight);
-        menu.ButtonGetCrystal = Btn("ButtonGetCrystal", main.transform, menu.OnOpenViewCrystalShop);
-        Btn("ButtonSettings", main.transform, menu.OnOpenViewSettings);
-        Btn("ButtonCoinShop", main.transform, menu.OnOpenViewCoinShop);
-        Btn("ButtonCrystalShop", main.transform, menu.OnOpenViewCrystalShop);
-        GameObject addCoin = Btn("ButtonAddCoin", main.transform, null).gameObject;
+        Transform main = Obj("ViewMainMenu", canvas).transform;
+        main.gameObject.AddComponent<CanvasGroup>();
+        foreach (string text in new[] { "TextTitle", "TextLevelPercent", "TextDiamondCount", "TextCrownCount" })
+        {
+            Label(text, main);
+        }
+        Btn("ButtonGo", main, () => menu.OnStart());
+        Btn("ButtonLeft", main, () => menu.OnLeft());
+        Btn("ButtonRight", main, () => menu.OnRight());
+        Btn("ButtonGetCrystal", main, () => menu.OnOpenViewCrystalShop());
+        Btn("ButtonSettings", main, () => menu.OnOpenViewSettings());
+        Btn("ButtonCoinShop", main, () => menu.OnOpenViewCoinShop());
+        Btn("ButtonCrystalShop", main, () => menu.OnOpenViewCrystalShop());
+        GameObject addCoin = Btn("ButtonAddCoin", main, null).gameObject;
         Label("Text", addCoin.transform);
         addCoin.AddComponent<ButtonAddCoin>();
-        GameObject addCrystal = Btn("ButtonAddCrystal", main.transform, menu.OnOpenViewCrystalShop).gameObject;
+        GameObject addCrystal = Btn("ButtonAddCrystal", main, () => menu.OnOpenViewCrystalShop()).gameObject;
         Label("Text", addCrystal.transform);
         Add<Image>("ImageProgress", addCrystal.transform);
         addCrystal.AddComponent<ButtonAddCrystal>();
-        MainMenuNoAds noAds = main.AddComponent<MainMenuNoAds>();
-        noAds.ButtonNoAds = Btn("ButtonNoAds", main.transform, noAds.OnBuyNoAds);
+        MainMenuNoAds noAds = main.gameObject.AddComponent<MainMenuNoAds>();
+        noAds.ButtonNoAds = Btn("ButtonNoAds", main, noAds.OnBuyNoAds);
 
         ViewCommon settingsView = CommonView("ViewSettings", canvas);
-        SettingsManager settings = settingsView.gameObject.AddComponent<SettingsManager>();
+        SettingsManager settings = null;
         Label("TextSubtitlePurchase", settingsView.transform);
-        Btn("ButtonRestorePurchase", settingsView.transform, settings.OnPurchaseRestor);
+        Btn("ButtonRestorePurchase", settingsView.transform, () => settings.OnPurchaseRestor());
         Label("TextSubtitleAds", settingsView.transform);
-        settings.ButtonNoAds = Btn("ButtonNoAds", settingsView.transform, settings.OnBuyNoAds);
-        settings.ToggleMusic = Tgl("ToggleMusic", settingsView.transform);
-        settings.ToggleSoundEffect = Tgl("ToggleSoundEffect", settingsView.transform);
+        Button settingsNoAds = Btn("ButtonNoAds", settingsView.transform, () => settings.OnBuyNoAds());
+        List<GameObject> languageButtons = new List<GameObject>();
         foreach (SystemLanguage language in new[] { SystemLanguage.English, SystemLanguage.ChineseSimplified, SystemLanguage.ChineseTraditional, SystemLanguage.Japanese })
         {
-            Button button = Btn("ButtonLang" + language, settingsView.transform, settings.OnLangSelected);
+            Button button = Btn("ButtonLang" + language, settingsView.transform, () => settings.OnLangSelected());
             button.gameObject.AddComponent<ButtonLangGroupItem>().language = language;
             Obj("RawImage", button.transform);
-            settings.ButtonLangGroup.Add(button.gameObject);
+            languageButtons.Add(button.gameObject);
         }
-        Btn("ButtonTeam", settingsView.transform, settings.OnAboutTeam);
-        Btn("ButtonHelp", settingsView.transform, settings.OnHelp);
+        Btn("ButtonTeam", settingsView.transform, () => settings.OnAboutTeam());
+        Btn("ButtonHelp", settingsView.transform, () => settings.OnHelp());
+        settings = settingsView.gameObject.AddComponent<SettingsManager>();
+        settings.ButtonNoAds = settingsNoAds;
+        settings.ButtonLangGroup = languageButtons;
+        settings.ToggleMusic = Tgl("ToggleMusic", settingsView.transform);
+        settings.ToggleSoundEffect = Tgl("ToggleSoundEffect", settingsView.transform);
 
         settings.ViewTeam = CommonView("ViewTeam", canvas);
         settings.ViewTeam.gameObject.AddComponent<TeamManager>();
@@ -258,17 +265,35 @@ public static class Scenes
         settings.ViewHelp = CommonView("ViewHelp", canvas);
 
         Shops(canvas, "ViewMainMenu");
-        menu.ViewSettings = settingsView;
-        menu.ViewCoinShop = canvas.Find("ViewCoinShop").GetComponent<ViewCommon>();
-        menu.ViewCrystalShop = canvas.Find("ViewCrystalShop").GetComponent<ViewCommon>();
 
         HelpTipManager helpTip = Obj("HelpTip", canvas).AddComponent<HelpTipManager>();
         Btn("ButtonClose", helpTip.transform, helpTip.CloseMe);
 
+        camera.AddComponent<MenuCameraMove>();
+        menu = camera.AddComponent<MainMenuManager>();
+        menu.Levels.Add(LevelProfilePrefab("Level_Spring", "MainMenu_LevelSpring", new Color(0.55f, 0.85f, 0.6f), false));
+        menu.Levels.Add(LevelProfilePrefab("Level_ColdSea", "MainMenu_LevelColdSea", new Color(0.55f, 0.75f, 0.95f), false));
+        menu.Levels.Add(LevelProfilePrefab("Level_Unknown", "MainMenu_LevelUnknown", new Color(0.6f, 0.6f, 0.6f), true));
+        menu.TextTitle = At<Text>(main, "TextTitle");
+        menu.TextLevelPercent = At<Text>(main, "TextLevelPercent");
+        menu.TextDiamondCount = At<Text>(main, "TextDiamondCount");
+        menu.TextCrownCount = At<Text>(main, "TextCrownCount");
+        menu.ButtonGo = At<Button>(main, "ButtonGo");
+        menu.ButtonLeft = At<Button>(main, "ButtonLeft");
+        menu.ButtonRight = At<Button>(main, "ButtonRight");
+        menu.ButtonGetCrystal = At<Button>(main, "ButtonGetCrystal");
+        menu.ViewSettings = settingsView;
+        menu.ViewCoinShop = At<ViewCommon>(canvas, "ViewCoinShop");
+        menu.ViewCrystalShop = At<ViewCommon>(canvas, "ViewCrystalShop");
+        menu.CanvasFadeEffect = FadePrefab();
+    }
+
+    static GameObject FadePrefab()
+    {
         GameObject fade = Prefab("CanvasFadeEffect");
         fade.AddComponent<FadeEffect>();
         Add<Image>("Image", fade.transform);
-        menu.CanvasFadeEffect = fade;
+        return fade;
     }
 
     // Levels: player, start point, level manager with its prefabs, HUD and the views of a run
@@ -373,9 +398,7 @@ public static class Scenes
 
         Shops(canvas, "ViewGameOver");
 
-        GameObject fade = Prefab("CanvasFadeEffect");
-        fade.AddComponent<FadeEffect>();
-        Add<Image>("Image", fade.transform);
+        GameObject fade = FadePrefab();
 
         GameObject managerObject = Obj("LevelManager", null);
         MonoBehaviour manager;

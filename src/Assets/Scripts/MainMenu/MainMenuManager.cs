@@ -50,8 +50,10 @@ public class MainMenuManager : MonoBehaviour {
 
 		if (isStartUp) {
 			GamePlayerProfile.Load ();
+			AudioManager.MuteMusic (!GamePlayerProfile.MusicOn);
 			GamePlayerProfile.ShowHelpTip = GamePlayerProfile.IsFirstOpen;
 			GamePlayerProfile.IsFirstOpen = false;
+			GamePlayerProfile.Save ();
 
 			isStartUp = false;
 		}
