@@ -18,10 +18,13 @@ namespace UnityEngine
         public static float fixedUnscaledTime { get { return (float)fixedUnscaledTimeValue; } }
         public static float timeSinceLevelLoad { get { return (float)timeSinceLevelLoadValue; } }
 
-        internal static void Advance(float unscaled)
+        /// <summary>
+        /// one frame of game time; the real time it takes follows timeScale
+        /// </summary>
+        internal static void Advance(float frameTime)
         {
-            deltaTime = unscaled * timeScale;
-            unscaledTimeValue += unscaled;
+            deltaTime = timeScale > 0f ? frameTime : 0f;
+            unscaledTimeValue += timeScale > 0f ? frameTime / timeScale : frameTime;
             timeValue += deltaTime;
             timeSinceLevelLoadValue += deltaTime;
         }

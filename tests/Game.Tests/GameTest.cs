@@ -64,6 +64,37 @@ public abstract class GameTest : IDisposable
         return null;
     }
 
+    protected static bool Active(string path)
+    {
+        return GameObject.Find(path) != null;
+    }
+
+    protected static PlayerState Player
+    {
+        get { return PlayerManager.Instance.State; }
+    }
+
+    /// <summary>
+    /// from the main menu into a level, standing on its start
+    /// </summary>
+    protected void OpenLevel(string level)
+    {
+        if (level == "Level_ColdSea")
+        {
+            Do("click Canvas/ViewMainMenu/ButtonRight", "wait 1");
+        }
+        Do("click Canvas/ViewMainMenu/ButtonGo", "wait 2", "land");
+        Assert.Equal(level, Engine.SceneName);
+    }
+
+    /// <summary>
+    /// jumps to the next milestone and takes its crown
+    /// </summary>
+    protected void ReachCheckpoint()
+    {
+        Do("press 1", "land 2", "touch Crown");
+    }
+
     public void Dispose()
     {
         File.Delete(PrefsFile);
