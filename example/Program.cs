@@ -164,9 +164,9 @@ public static class Host
     static void Swipe(float pixels)
     {
         LeanFinger finger = LeanTouch.FingerDown(ScreenCenter);
-        for (int i = 1; i <= 6; i++)
+        for (int i = 1; i <= 15; i++)
         {
-            LeanTouch.FingerMove(finger, ScreenCenter + new Vector2(pixels * i / 6f, 0f));
+            LeanTouch.FingerMove(finger, ScreenCenter + new Vector2(pixels * i / 15f, 0f));
             Engine.Frame();
         }
         LeanTouch.FingerUp(finger);

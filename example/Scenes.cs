@@ -235,6 +235,13 @@ public static class Scenes
         MainMenuNoAds noAds = main.gameObject.AddComponent<MainMenuNoAds>();
         noAds.ButtonNoAds = Btn("ButtonNoAds", main, noAds.OnBuyNoAds);
 
+        ViewCommon viewTeam = CommonView("ViewTeam", canvas);
+        viewTeam.gameObject.AddComponent<TeamManager>();
+        GameObject team = Obj("TeamContent", viewTeam.transform);
+        team.AddComponent<RectTransform>().sizeDelta = new Vector2(800f, 2000f);
+        team.AddComponent<TeamContentScroll>();
+        ViewCommon viewHelp = CommonView("ViewHelp", canvas);
+
         ViewCommon settingsView = CommonView("ViewSettings", canvas);
         SettingsManager settings = null;
         Label("TextSubtitlePurchase", settingsView.transform);
@@ -257,12 +264,8 @@ public static class Scenes
         settings.ToggleMusic = Tgl("ToggleMusic", settingsView.transform);
         settings.ToggleSoundEffect = Tgl("ToggleSoundEffect", settingsView.transform);
 
-        settings.ViewTeam = CommonView("ViewTeam", canvas);
-        settings.ViewTeam.gameObject.AddComponent<TeamManager>();
-        GameObject team = Obj("TeamContent", settings.ViewTeam.transform);
-        team.AddComponent<RectTransform>().sizeDelta = new Vector2(800f, 2000f);
-        team.AddComponent<TeamContentScroll>();
-        settings.ViewHelp = CommonView("ViewHelp", canvas);
+        settings.ViewTeam = viewTeam;
+        settings.ViewHelp = viewHelp;
 
         Shops(canvas, "ViewMainMenu");
 
