@@ -55,21 +55,70 @@ namespace GoogleMobileAds.Api
         }
     }
 
-    public class RewardBasedVideoAd
+    /// <summary>
+    /// what both kinds of ad do alike: load at once (unless a test made loads fail), open and close
+    /// </summary>
+    public abstract class AdBase
     {
-        static RewardBasedVideoAd instance = null;
-
         bool loaded;
 
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
         public event EventHandler<EventArgs> OnAdOpening;
-        public event EventHandler<EventArgs> OnAdStarted;
-        public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;
 #pragma warning disable CS0067 // the player never leaves the app for an ad here
         public event EventHandler<EventArgs> OnAdLeavingApplication;
 #pragma warning restore CS0067
+
+        protected void Load()
+        {
+            loaded = !MobileAds.loadsFail;
+            if (loaded)
+            {
+                OnAdLoaded?.Invoke(this, EventArgs.Empty);
+            }
+            else
+            {
+                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+            }
+        }
+
+        public bool IsLoaded()
+        {
+            return loaded;
+        }
+
+        /// <summary>
+        /// a ready ad opens and is no longer ready; false when it was not ready
+        /// </summary>
+        protected bool Open()
+        {
+            if (!loaded)
+            {
+                return false;
+            }
+            loaded = false;
+            OnAdOpening?.Invoke(this, EventArgs.Empty);
+            return true;
+        }
+
+        protected void Close()
+        {
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void Destroy()
+        {
+            loaded = false;
+        }
+    }
+
+    public class RewardBasedVideoAd : AdBase
+    {
+        static RewardBasedVideoAd instance = null;
+
+        public event EventHandler<EventArgs> OnAdStarted;
+        public event EventHandler<Reward> OnAdRewarded;
 
         RewardBasedVideoAd()
         {
@@ -89,84 +138,37 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request, string adUnitId)
         {
-            loaded = !MobileAds.loadsFail;
-            if (loaded)
-            {
-                OnAdLoaded?.Invoke(this, EventArgs.Empty);
-            }
-            else
-            {
-                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
-            }
-        }
-
-        public bool IsLoaded()
-        {
-            return loaded;
+            Load();
         }
 
         public void Show()
         {
-            if (!loaded)
+            if (Open())
             {
-                return;
+                OnAdStarted?.Invoke(this, EventArgs.Empty);
+                OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
+                Close();
             }
-            loaded = false;
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            OnAdStarted?.Invoke(this, EventArgs.Empty);
-            OnAdRewarded?.Invoke(this, new Reward { Type = "coins", Amount = 1 });
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 
-    public class InterstitialAd
+    public class InterstitialAd : AdBase
     {
-        bool loaded;
-
-        public event EventHandler<EventArgs> OnAdLoaded;
-        public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
-        public event EventHandler<EventArgs> OnAdClosed;
-#pragma warning disable CS0067 // the player never leaves the app for an ad here
-        public event EventHandler<EventArgs> OnAdLeavingApplication;
-#pragma warning restore CS0067
-
         public InterstitialAd(string adUnitId)
         {
         }
 
         public void LoadAd(AdRequest request)
         {
-            loaded = !MobileAds.loadsFail;
-            if (loaded)
-            {
-                OnAdLoaded?.Invoke(this, EventArgs.Empty);
-            }
-            else
-            {
-                OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
-            }
-        }
-
-        public bool IsLoaded()
-        {
-            return loaded;
+            Load();
         }
 
         public void Show()
         {
-            if (!loaded)
+            if (Open())
             {
-                return;
+                Close();
             }
-            loaded = false;
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
-        }
-
-        public void Destroy()
-        {
-            loaded = false;
         }
     }
 }
