@@ -61,7 +61,6 @@ namespace UnityEngine
 
     public static class Screen
     {
-        public static int width = 1920;
         public static int height = 1080;
     }
 
@@ -222,22 +221,14 @@ namespace UnityEngine
         public Vector3 velocity;
         public float mass = 1f;
 
-        public bool IsSleeping() { return sleeping; }
-        bool sleeping;
-
         public void AddForce(Vector3 force)
         {
-            sleeping = false;
             velocity = velocity + force * (Engine.FixedTime / mass);
         }
 
-        public void Sleep()
-        {
-            sleeping = true;
-            velocity = Vector3.zero;
-        }
+        public void Sleep() { velocity = Vector3.zero; }
 
-        public void WakeUp() { sleeping = false; }
+        public void WakeUp() { }
     }
 
     public class Collision
@@ -262,12 +253,6 @@ namespace UnityEngine
         Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public void SetColor(string name, Color value) { colors[name] = value; }
-
-        public Color GetColor(string name)
-        {
-            Color c;
-            return colors.TryGetValue(name, out c) ? c : Color.white;
-        }
     }
 
     public class MeshRenderer : Renderer
@@ -281,7 +266,6 @@ namespace UnityEngine
 
         public bool isPlaying { get; private set; }
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
 
         public EmissionModule emission { get { return new EmissionModule(this); } }
 
@@ -372,8 +356,6 @@ namespace UnityEngine
 
         public float speed = 1f;
 
-        public string CurrentState { get { return current; } }
-
         public void AddState(string name, float duration, params StateMachineBehaviour[] behaviours)
         {
             states[name] = new State { duration = duration, behaviours = behaviours };
@@ -420,11 +402,6 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public struct Scene
-    {
-        public string name;
-    }
-
     /// <summary>
     /// loads at the end of the frame: every root not kept is destroyed, the host lays out the named scene
     /// </summary>
@@ -441,7 +418,5 @@ namespace UnityEngine.SceneManagement
             Engine.pendingOperation = new AsyncOperation();
             return Engine.pendingOperation;
         }
-
-        public static Scene GetActiveScene() { return new Scene { name = Engine.SceneName }; }
     }
 }

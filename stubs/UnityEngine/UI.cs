@@ -20,8 +20,6 @@ namespace UnityEngine.Events
         /// removes a listener equal to the one given (same target and method)
         /// </summary>
         protected void Remove(Delegate d) { listeners.Remove(d); }
-
-        public int ListenerCount { get { return listeners.Count; } }
     }
 
     [Serializable]

@@ -23,6 +23,8 @@ public class ShopTests : GameTest
         Assert.Equal(2500, PlayerPrefs.GetInt("CoinsCount"));
         Do("click Canvas/ViewCoinShop/ButtonCoins800");
         Assert.Equal(3300, GamePlayerProfile.CoinsCount);
+        StoreManager.Instance.PurchaseProduct(StoreManager.NoAds);
+        Assert.Equal(1, PlayerPrefs.GetInt("NoAds"));
     }
 
     [Fact]
