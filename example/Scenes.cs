@@ -70,11 +70,6 @@ public static class Scenes
         return button;
     }
 
-    static Toggle Tgl(string name, Transform parent)
-    {
-        return Add<Toggle>(name, parent);
-    }
-
     static GameObject Path(Transform parent, string path)
     {
         foreach (string part in path.Split('/'))
@@ -261,8 +256,8 @@ public static class Scenes
         settings = settingsView.gameObject.AddComponent<SettingsManager>();
         settings.ButtonNoAds = settingsNoAds;
         settings.ButtonLangGroup = languageButtons;
-        settings.ToggleMusic = Tgl("ToggleMusic", settingsView.transform);
-        settings.ToggleSoundEffect = Tgl("ToggleSoundEffect", settingsView.transform);
+        settings.ToggleMusic = Add<Toggle>("ToggleMusic", settingsView.transform);
+        settings.ToggleSoundEffect = Add<Toggle>("ToggleSoundEffect", settingsView.transform);
 
         settings.ViewTeam = viewTeam;
         settings.ViewHelp = viewHelp;
