@@ -122,7 +122,7 @@ public static class Host
     {
         GameObject go = Find(path);
         Selectable control = go == null ? null : go.GetComponent<Selectable>();
-        if (control == null)
+        if (!(control is Button || control is Toggle))
         {
             Out.WriteLine("no button or toggle at " + path);
             return;

@@ -231,7 +231,7 @@ public static class Scenes
         noAds.ButtonNoAds = Btn("ButtonNoAds", main, noAds.OnBuyNoAds);
 
         ViewCommon viewTeam = CommonView("ViewTeam", canvas);
-        viewTeam.gameObject.AddComponent<TeamManager>();
+        viewTeam.gameObject.AddComponent<TeamViewManager>();
         GameObject team = Obj("TeamContent", viewTeam.transform);
         team.AddComponent<RectTransform>().sizeDelta = new Vector2(800f, 2000f);
         team.AddComponent<TeamContentScroll>();

@@ -64,6 +64,22 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
+        /// <summary>
+        /// the angles Euler takes to make this rotation, each in 0..360
+        /// </summary>
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                double ex = Math.Asin(Math.Max(-1.0, Math.Min(1.0, 2.0 * (w * x - y * z))));
+                double ey = Math.Atan2(2.0 * (x * z + w * y), 1.0 - 2.0 * (x * x + y * y));
+                double ez = Math.Atan2(2.0 * (x * y + w * z), 1.0 - 2.0 * (x * x + z * z));
+                return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
+            }
+        }
+
+        static float Degrees(double radians) { return (float)((radians * 180.0 / Math.PI + 360.0) % 360.0); }
+
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -105,6 +121,23 @@ namespace UnityEngine
         public static float Clamp01(float f) { return f < 0f ? 0f : (f > 1f ? 1f : f); }
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 
+        /// <summary>
+        /// the shortest turn from current to target, in -180..180 degrees
+        /// </summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = (target - current) % 360f;
+            if (delta > 180f)
+            {
+                delta -= 360f;
+            }
+            else if (delta < -180f)
+            {
+                delta += 360f;
+            }
+            return delta;
+        }
+
         public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float deltaTime)
         {
             smoothTime = Math.Max(0.0001f, smoothTime);
@@ -141,5 +174,10 @@ namespace UnityEngine
                 return (float)generator.NextDouble();
             }
         }
+
+        /// <summary>
+        /// an int from min up to but not including max
+        /// </summary>
+        public static int Range(int min, int max) { return min + (int)(value * (max - min)); }
     }
 }

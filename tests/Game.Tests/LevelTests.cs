@@ -194,9 +194,15 @@ public class LevelTests : GameTest
         ReachCheckpoint();
         ReachCheckpoint();
         Do("press 1", "land 2");
-        Do("press 1", "land 2");
+        // the player comes down on the destination a little before its centre
+        Do("press 1");
+        GameObject destination = GameObject.FindGameObjectsWithTag("Destination")[0];
+        PlayerManager.Instance.transform.position = destination.transform.position + new Vector3(-0.5f, 1f, 0f);
+        PlayerManager.Instance.gameObject.SendMessage("OnCollisionEnter", new Collision(destination));
+        Do("wait 0.2");
 
         Assert.True(Active("Canvas/ViewGameWin"));
+        Assert.Equal("100%", Line("Canvas/ViewGameWin/SliderProgress/TextProgress"));
         Assert.Equal("2/3", Line("Canvas/ViewGameWin/TextCrownNum"));
         Assert.True(Active("Canvas/ViewGameWin/RawImage (2)/Crown2"));
         Assert.True(Active("Canvas/ViewGameWin/RawImage (2)/GrayCrown3"));
@@ -208,6 +214,7 @@ public class LevelTests : GameTest
 
         Do("click Canvas/ViewGameWin/ButtonNext", "wait 2");
         Assert.Equal("Main Menu", Engine.SceneName);
+        Assert.Equal(100, GamePlayerProfile.LevelProgress[level == "Level_Spring" ? 0 : 1]);
         Assert.Equal(level == "Level_Spring" ? "Cold Sea" : "Coming Soon", Line("Canvas/ViewMainMenu/TextTitle"));
         Assert.Equal("2/3", level == "Level_Spring" ? GamePlayerProfile.LevelCrownCollectCount[0] + "/3" : GamePlayerProfile.LevelCrownCollectCount[1] + "/3");
     }

@@ -542,6 +542,7 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         {
             GamePlayerProfile.CrystalCount--;
         }
+        GamePlayerProfile.Save();
 
         if (checkpointSnapshoot.MileStoneIndex <= -1 || checkpointSnapshoot.MileStoneIndex >= 3)
         {
@@ -852,7 +853,7 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         // 更新進度條
         float newPositionProgress = this.player.transform.position.x - this.StartPositionX;
         float newLevelProgress = newPositionProgress / LevelDistance;
-        if (newLevelProgress > 1f)
+        if (newLevelProgress > 1f || this.State == GameState.GameWin)
         {
             newLevelProgress = 1f;
         }
@@ -1112,7 +1113,7 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
             createIslandPoint.x += (Random.value - 0.5f) * IslandStepLengthVoice; //產生浮島位置偏移量
             createIslandPoint.y = -3f;
             createIslandPoint.z = IslandMinDistance + Random.value * IslandDistributeWidth; //產生浮島靠近Z軸的距離
-            int objIndex = (int)(Random.value * this.IslandObjs.Length);
+            int objIndex = Random.Range(0, this.IslandObjs.Length);
             GameObject island = Instantiate(this.IslandObjs[objIndex], createIslandPoint, Quaternion.Euler(0f, Random.value * 360f, 0f));
             islandGroups[this.currentIslandGroupIndex].Add(island);
             createIslandPoint.x += IslandStepLength;
@@ -1161,7 +1162,7 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
                 createHillPoint.z = Random.value * HillDistributeWidth;
                 createHillPoint.x += position.x + HillDistributeLead + HillDistributeLong * i;
                 createHillPoint.z += position.z + 300f;
-                int objIndex = (int)(Random.value * this.HillGroups.Length);
+                int objIndex = Random.Range(0, this.HillGroups.Length);
 
                 GameObject hill = Instantiate(this.HillGroups[objIndex], createHillPoint, Quaternion.Euler(0f, 160f + Random.value * 45f, 0f));
                 hillGroups[this.currentHillGroupIndex].Add(hill);

@@ -12,7 +12,7 @@ public class ButtonLangGroupItem : MonoBehaviour
     private GameObject ImageMarker;
 
     // Use this for initialization
-    void Start()
+    void Awake()
     {
         ImageMarker = transform.Find("RawImage").gameObject;
     }

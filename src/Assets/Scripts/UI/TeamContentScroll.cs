@@ -4,7 +4,7 @@ using Lean.Localization;
 //Team界面人员单独部分往上滚动
 public class TeamContentScroll : MonoBehaviour
 {
-    private static float ViewHeight = Screen.height;
+    private static float ViewHeight { get { return Screen.height; } }
 
     private RectTransform rectTransform;
     private bool isUp;

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using Lean.Localization;
 
 //Team显示界面管理
-public class TeamManager : MonoBehaviour
+public class TeamViewManager : MonoBehaviour
 {
     // Use this for initialization
     void Start()

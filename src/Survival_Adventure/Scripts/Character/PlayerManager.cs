@@ -132,7 +132,7 @@ public class PlayerManager : MonoBehaviour
         }
 
         //player rolled over
-		if (Mathf.Abs(transform.rotation.x) > 30 || Mathf.Abs(transform.rotation.z) > 30)
+		if (Mathf.Abs(Mathf.DeltaAngle(0, transform.eulerAngles.x)) > 30 || Mathf.Abs(Mathf.DeltaAngle(0, transform.eulerAngles.z)) > 30)
 		{
 		    LandFX.gameObject.SetActive(false);
 		}
@@ -233,8 +233,8 @@ public class PlayerManager : MonoBehaviour
         }
 
         //player must be static
-        if(GetComponent<Rigidbody>().velocity.x > 0.0001f ||
-           GetComponent<Rigidbody>().velocity.y > 0.0001f)
+        if(Mathf.Abs(GetComponent<Rigidbody>().velocity.x) > 0.0001f ||
+           Mathf.Abs(GetComponent<Rigidbody>().velocity.y) > 0.0001f)
         {
             return;
         }

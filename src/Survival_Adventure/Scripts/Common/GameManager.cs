@@ -30,7 +30,7 @@ public class GameManager : MonoBehaviour
     /// <summary>
     /// back to the main menu on escape
     /// </summary>
-    void OnGUI() {
+    void Update() {
         if (Input.GetKeyDown(KeyCode.Escape)) {
             //load play scene
             SceneManager.LoadScene("Main Menu");

@@ -32,7 +32,7 @@ public class AddCrystal : MonoBehaviour {
 		    int growCrystalCount = Mathf.FloorToInt(elapsedTime / GamePlayerProfile.CrystalGrowTime);
 			
 		    if (growCrystalCount > 0) {
-                growStartTime = Time.fixedUnscaledTime;
+                growStartTime += growCrystalCount * GamePlayerProfile.CrystalGrowTime;
                 GamePlayerProfile.CrystalCount += growCrystalCount;
 				if (GamePlayerProfile.CrystalCount > GamePlayerProfile.CrystalFreeTotalCount) 
 					GamePlayerProfile.CrystalCount = GamePlayerProfile.CrystalFreeTotalCount;

@@ -326,6 +326,7 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
         {
             GamePlayerProfile.CrystalCount--;
         }
+        GamePlayerProfile.Save();
         if (checkpointSnapshoot.MileStoneIndex <= -1 || checkpointSnapshoot.MileStoneIndex >= 3)
         {
             ResetGame();
@@ -698,7 +699,7 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
 
         float playerTraveledDistance = player.transform.position.x - StartPositionX;
         float progress = playerTraveledDistance / LevelDistance;
-        if (progress > 1)
+        if (progress > 1 || State == GameState.GameWin)
         {
             progress = 1;
         }
@@ -972,7 +973,7 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
             p.x += (UnityEngine.Random.value - 0.5f) * IslandStepLengthVoice;
             p.y = -3;
             p.z = IslandMinDistance + UnityEngine.Random.value * IslandDistributeWidth;
-            int islandID = (int)(UnityEngine.Random.value * IslandObjs.Length);
+            int islandID = UnityEngine.Random.Range(0, IslandObjs.Length);
             GameObject island = Instantiate(IslandObjs[islandID], p, Quaternion.Euler(0, UnityEngine.Random.value * 360, 0));
             islandGroups[currentIslandGroupIndex].Add(island);
             p.x += IslandStepLength;
