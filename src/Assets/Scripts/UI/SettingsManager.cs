@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Purchasing;
 
-//1.设置界面管理
+//设置界面管理
 public class SettingsManager : MonoBehaviour
 {
     public Toggle ToggleMusic;

@@ -58,7 +58,7 @@ public class PlayerManager : MonoBehaviour
         rolled = false;
 		showRipples = true;
         if (EnergyInstrumentObj != null) {
-           EnergyInstrument = (GameObject)Instantiate(EnergyInstrumentObj);
+           EnergyInstrument = Instantiate(EnergyInstrumentObj);
            EnergyInstrument.transform.localScale = Vector3.zero;
            EnergyProgress = EnergyInstrument.GetComponentInChildren<Slider>();
         }
