@@ -456,8 +456,8 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
         diamongCounter = 0;
         crownConsumeRecord[0] = crownConsumeRecord[1] = crownConsumeRecord[2] = 0;
 
-        GameObject[] Crowns = GameObject.FindGameObjectsWithTag("Crown");
-        foreach (GameObject t in Crowns)
+        GameObject[] crowns = GameObject.FindGameObjectsWithTag("Crown");
+        foreach (GameObject t in crowns)
         {
             Destroy(t);
         }
@@ -498,8 +498,8 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
             Destroy(t);
         }
 
-        GameObject[] Ripples = GameObject.FindGameObjectsWithTag("Ripples");
-        foreach (GameObject t in Ripples)
+        GameObject[] ripples = GameObject.FindGameObjectsWithTag("Ripples");
+        foreach (GameObject t in ripples)
         {
             Destroy(t);
         }
@@ -746,8 +746,8 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
         levelRecord = checkpointSnapshoot.LevelRecord;
         diamongCounter = 0;
 
-        GameObject[] Crowns = GameObject.FindGameObjectsWithTag("Crown");
-        foreach (GameObject t in Crowns)
+        GameObject[] crowns = GameObject.FindGameObjectsWithTag("Crown");
+        foreach (GameObject t in crowns)
         {
             t.SetActive(false);
             Destroy(t);
@@ -789,8 +789,8 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
             Destroy(t);
         }
 
-        GameObject[] Ripples = GameObject.FindGameObjectsWithTag("Ripples");
-        foreach (GameObject t in Ripples)
+        GameObject[] ripples = GameObject.FindGameObjectsWithTag("Ripples");
+        foreach (GameObject t in ripples)
         {
             Destroy(t);
         }
@@ -855,12 +855,12 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
 
     private bool IsCurrentStep(GameObject theStep)
     {
-        bool ret = false;
+        bool isCurrentStep = false;
         if (theStep == CurrentStep || theStep.transform.IsChildOf(CurrentStep.transform))
         {
-            ret = true;
+            isCurrentStep = true;
         }
-        return ret;
+        return isCurrentStep;
     }
 
     public bool IsDestination(GameObject theStep)
@@ -901,31 +901,30 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
 
     public bool IsCollectionObject(GameObject theStep)
     {
-        bool ret = false;
+        bool isCollectionObject = false;
         if (theStep.tag == "Crown" || theStep.tag == "Diamond")
         {
-            ret = true;
+            isCollectionObject = true;
         }
-        return ret;
+        return isCollectionObject;
     }
 
     private void CreateClouds()
     {
-        Vector3 p;
-        p = new Vector3();
+        Vector3 cloudPosition = new Vector3();
         for (int segNo = 0; segNo < CloudDistributeSegments; segNo++)
         {
             for (int cloudNo = 0; cloudNo < CloudDistributeCount; cloudNo++)
             {
-                p.y = UnityEngine.Random.value * CloudDistributeHeight;
-                p.x = UnityEngine.Random.value * CloudDistributeLong * 0.9f;
-                p.z = UnityEngine.Random.value * CloudDistributeWidth;
+                cloudPosition.y = UnityEngine.Random.value * CloudDistributeHeight;
+                cloudPosition.x = UnityEngine.Random.value * CloudDistributeLong * 0.9f;
+                cloudPosition.z = UnityEngine.Random.value * CloudDistributeWidth;
 
-                p.x += CloudMinX + CloudDistributeLong * segNo;
-                p.y += CloudMinY;
-                p.z += CloudMinZ;
+                cloudPosition.x += CloudMinX + CloudDistributeLong * segNo;
+                cloudPosition.y += CloudMinY;
+                cloudPosition.z += CloudMinZ;
 
-                Instantiate(CloudObj, p, Quaternion.identity);
+                Instantiate(CloudObj, cloudPosition, Quaternion.identity);
             }
         }
     }
@@ -935,9 +934,9 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
         if (player.transform.position.x > WaterBrightFXs[currentWaterBrightFXIndex].transform.position.x - WaterBrightFXLong * 0.5f + 50)
         {
             currentWaterBrightFXIndex = 1 - currentWaterBrightFXIndex;
-            Vector3 p = WaterBrightFXs[currentWaterBrightFXIndex].transform.position;
-            p.x += WaterBrightFXLong * 2;
-            WaterBrightFXs[currentWaterBrightFXIndex].transform.position = p;
+            Vector3 position = WaterBrightFXs[currentWaterBrightFXIndex].transform.position;
+            position.x += WaterBrightFXLong * 2;
+            WaterBrightFXs[currentWaterBrightFXIndex].transform.position = position;
         }
     }
 
@@ -964,19 +963,19 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
 
     private void CreateIslands(Vector3 position)
     {
-        Vector3 p = position;
+        Vector3 islandPosition = position;
         // 不能放在起点
-        p.x += 50;
+        islandPosition.x += 50;
         // 生成一排
-        while (p.x - position.x < IslandDistributeLong)
+        while (islandPosition.x - position.x < IslandDistributeLong)
         {
-            p.x += (UnityEngine.Random.value - 0.5f) * IslandStepLengthVoice;
-            p.y = -3;
-            p.z = IslandMinDistance + UnityEngine.Random.value * IslandDistributeWidth;
+            islandPosition.x += (UnityEngine.Random.value - 0.5f) * IslandStepLengthVoice;
+            islandPosition.y = -3;
+            islandPosition.z = IslandMinDistance + UnityEngine.Random.value * IslandDistributeWidth;
             int islandID = UnityEngine.Random.Range(0, IslandObjs.Length);
-            GameObject island = Instantiate(IslandObjs[islandID], p, Quaternion.Euler(0, UnityEngine.Random.value * 360, 0));
+            GameObject island = Instantiate(IslandObjs[islandID], islandPosition, Quaternion.Euler(0, UnityEngine.Random.value * 360, 0));
             islandGroups[currentIslandGroupIndex].Add(island);
-            p.x += IslandStepLength;
+            islandPosition.x += IslandStepLength;
         }
     }
 
@@ -1003,96 +1002,95 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
 
     private void CreateLeaves(Vector3 position)
     {
-        Vector3 p;
-        p = new Vector3();
+        Vector3 leafPosition = new Vector3();
         for (int i = 0; i < LeafDistributeCount; i++)
         {
-            p.y = -2.99f;
-            p.x = UnityEngine.Random.value * LeafDistributeLong;
-            p.z = UnityEngine.Random.value * LeafDistributeWidth;
-            p.x += position.x;
-            p.z += position.z - LeafDistributeWidth * 0.5f;
+            leafPosition.y = -2.99f;
+            leafPosition.x = UnityEngine.Random.value * LeafDistributeLong;
+            leafPosition.z = UnityEngine.Random.value * LeafDistributeWidth;
+            leafPosition.x += position.x;
+            leafPosition.z += position.z - LeafDistributeWidth * 0.5f;
 
-            if (Mathf.Abs(p.z - position.z) > LeafAvoidDistance)
+            if (Mathf.Abs(leafPosition.z - position.z) > LeafAvoidDistance)
             {
-                GameObject Leaf = Instantiate(LeafObj, p, Quaternion.Euler(0, UnityEngine.Random.value * 360, 0));
-                leafGroups[currentLeafGroupIndex].Add(Leaf);
+                GameObject leaf = Instantiate(LeafObj, leafPosition, Quaternion.Euler(0, UnityEngine.Random.value * 360, 0));
+                leafGroups[currentLeafGroupIndex].Add(leaf);
             }
         }
         for (int i = 0; i < LeafDistributeCount2; i++)
         {
-            p.y = -2.9f;
-            p.x = UnityEngine.Random.value * LeafDistributeLong;
-            p.z = UnityEngine.Random.value * LeafDistributeWidth;
-            p.x += position.x;
-            p.z += position.z - LeafDistributeWidth * 0.5f;
+            leafPosition.y = -2.9f;
+            leafPosition.x = UnityEngine.Random.value * LeafDistributeLong;
+            leafPosition.z = UnityEngine.Random.value * LeafDistributeWidth;
+            leafPosition.x += position.x;
+            leafPosition.z += position.z - LeafDistributeWidth * 0.5f;
 
-            if (Mathf.Abs(p.z - position.z) > LeafAvoidDistance)
+            if (Mathf.Abs(leafPosition.z - position.z) > LeafAvoidDistance)
             {
-                GameObject Leaf = Instantiate(Leaf2Obj, p, Quaternion.Euler(0, UnityEngine.Random.value * 360, 0));
-                leafGroups[currentLeafGroupIndex].Add(Leaf);
+                GameObject leaf = Instantiate(Leaf2Obj, leafPosition, Quaternion.Euler(0, UnityEngine.Random.value * 360, 0));
+                leafGroups[currentLeafGroupIndex].Add(leaf);
             }
         }
     }
 
     private void CreateStep()
     {
-        float distanceToCheckpont = MileStones[NextMileStoneIndex].transform.position.x - Steps[Steps.Count - 1].transform.position.x;
+        float distanceToCheckpoint = MileStones[NextMileStoneIndex].transform.position.x - Steps[Steps.Count - 1].transform.position.x;
 
-        if (distanceToCheckpont < StepDistanceAverage * 1.5f)
+        if (distanceToCheckpoint < StepDistanceAverage * 1.5f)
         {
             Steps.Add(MileStones[NextMileStoneIndex]);
             NextMileStoneIndex++;
             return;
         }
 
-        float v = UnityEngine.Random.value * StepDistanceVoice;
-        float dx = StepDistanceAverage - StepDistanceVoice * 0.5f + v;
-        if (distanceToCheckpont < StepDistanceAverage * 2 - 1)
+        float voiceDistance = UnityEngine.Random.value * StepDistanceVoice;
+        float newStepDistance = StepDistanceAverage - StepDistanceVoice * 0.5f + voiceDistance;
+        if (distanceToCheckpoint < StepDistanceAverage * 2 - 1)
         {
-            dx = distanceToCheckpont * 0.5f;
+            newStepDistance = distanceToCheckpoint * 0.5f;
         }
 
-        float v2 = UnityEngine.Random.value * StepHeightVoice;
-        float dy = StepHeightAverage - StepHeightVoice * 0.5f + v2;
+        float voiceHeight = UnityEngine.Random.value * StepHeightVoice;
+        float newStepHeight = StepHeightAverage - StepHeightVoice * 0.5f + voiceHeight;
 
-        Vector3 newpos = Steps[Steps.Count - 1].transform.position;
-        newpos.x += dx;
-        newpos.y = dy;
-        Vector3 bpos = newpos;
-        Vector3 opos = newpos;
+        Vector3 newStepPosition = Steps[Steps.Count - 1].transform.position;
+        newStepPosition.x += newStepDistance;
+        newStepPosition.y = newStepHeight;
+        Vector3 birthPosition = newStepPosition;
+        Vector3 targetPosition = newStepPosition;
 
-        bpos.y = StepBirthHeight;
-        opos.y = dy;
+        birthPosition.y = StepBirthHeight;
+        targetPosition.y = newStepHeight;
 
 
-        GameObject pstep;
+        GameObject step;
         float percent = UnityEngine.Random.value;
         if (haveUpDownStep && percent < upDownStepChance)
         {
-            pstep = Instantiate(UpDownStepObj, bpos, Quaternion.identity);
+            step = Instantiate(UpDownStepObj, birthPosition, Quaternion.identity);
         }
         else if (haveSwingStep && percent < swingStepChance + upDownStepChance)
         {
-            pstep = Instantiate(SwingStepObj, bpos, Quaternion.identity);
+            step = Instantiate(SwingStepObj, birthPosition, Quaternion.identity);
         }
         else if (haveSpikeweedStep && percent < spikeweedStepChance + swingStepChance + upDownStepChance)
         {
-            pstep = Instantiate(SpikeweedStepObj, bpos, Quaternion.identity);
+            step = Instantiate(SpikeweedStepObj, birthPosition, Quaternion.identity);
         }
         else
         {
-            pstep = Instantiate(StepObj, bpos, Quaternion.identity);
+            step = Instantiate(StepObj, birthPosition, Quaternion.identity);
         }
 
-        pstep.GetComponent<StepManager>().NewPosition = opos;
-        Steps.Add(pstep);
+        step.GetComponent<StepManager>().NewPosition = targetPosition;
+        Steps.Add(step);
 
         // 添加钻石,钻石均匀分布在里程碑间
-        if (diamongCounter < SegmentDiamondNum && MileStoneDistance * (diamongCounter + 1) / (SegmentDiamondNum + 1) < bpos.x - checkpointSnapshoot.MileStonePosition.x)
+        if (diamongCounter < SegmentDiamondNum && MileStoneDistance * (diamongCounter + 1) / (SegmentDiamondNum + 1) < birthPosition.x - checkpointSnapshoot.MileStonePosition.x)
         {
-            Vector3 p = pstep.GetComponent<StepManager>().GetDiamondPosition();
-            Instantiate(DiamondObj, p, DiamondObj.transform.rotation);
+            Vector3 diamondPosition = step.GetComponent<StepManager>().GetDiamondPosition();
+            Instantiate(DiamondObj, diamondPosition, DiamondObj.transform.rotation);
             diamongCounter++;
         }
     }
@@ -1129,8 +1127,8 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
             }
             else
             {
-                GameObject pMileStone = Instantiate(MileStoneObjs[i], pos, Quaternion.identity);
-                MileStones.Add(pMileStone);
+                GameObject mileStone = Instantiate(MileStoneObjs[i], pos, Quaternion.identity);
+                MileStones.Add(mileStone);
 
                 if (noStartCrown && i == fromIndex)
                 {
@@ -1141,8 +1139,8 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
                 {
                     Vector3 crownPos = pos;
                     crownPos.y = -0.3f;
-                    GameObject CrownClone = Instantiate(CrownObj, crownPos, CrownObj.transform.rotation);
-                    CrownClone.GetComponent<Crown>().CheckpointIndex = i;
+                    GameObject crown = Instantiate(CrownObj, crownPos, CrownObj.transform.rotation);
+                    crown.GetComponent<Crown>().CheckpointIndex = i;
                 }
             }
         }
