@@ -463,13 +463,13 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.ViewGameOver.SetActive(true);
         this.ViewGameOver.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        ViewGameOverManager vgom = this.ViewGameOver.GetComponent<ViewGameOverManager>();
-        vgom.SetTitle(GamePlayerProfile.CurrentLevelTitle);
-        vgom.SetProgress(LevelProgressInt);
-        vgom.SetNewRecordFlag(this.levelRecord.IsNewRecord);
-        vgom.SetCoinAddNum(this.levelRecord.AddCoinNum);
-        vgom.SetCrownNum(0);
-        vgom.SetDiamondNum(this.levelRecord.DiamondCollectionNum);
+        ViewGameOverManager viewGameOverManager = this.ViewGameOver.GetComponent<ViewGameOverManager>();
+        viewGameOverManager.SetTitle(GamePlayerProfile.CurrentLevelTitle);
+        viewGameOverManager.SetProgress(LevelProgressInt);
+        viewGameOverManager.SetNewRecordFlag(this.levelRecord.IsNewRecord);
+        viewGameOverManager.SetCoinAddNum(this.levelRecord.AddCoinNum);
+        viewGameOverManager.SetCrownNum(0);
+        viewGameOverManager.SetDiamondNum(this.levelRecord.DiamondCollectionNum);
     }
 
     /// <summary>
@@ -490,10 +490,10 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.ViewWaitToRevive.SetActive(true);
         this.ViewWaitToRevive.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        ViewWaitToReviveManager vgtrm = this.ViewWaitToRevive.GetComponent<ViewWaitToReviveManager>();
-        vgtrm.SetShowRewardAds(showRewardAds);
+        ViewWaitToReviveManager viewWaitToReviveManager = this.ViewWaitToRevive.GetComponent<ViewWaitToReviveManager>();
+        viewWaitToReviveManager.SetShowRewardAds(showRewardAds);
         string title = string.Format(LeanLocalization.GetTranslationText("GameUI_ReviveTitle"), 100 - LevelProgressInt);
-        vgtrm.SetTitle(title);
+        viewWaitToReviveManager.SetTitle(title);
     }
 
     /// <summary>
@@ -504,12 +504,12 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.ViewGameWin.SetActive(true);
         this.ViewGameWin.GetComponent<RectTransform>().anchoredPosition = Vector2.zero;
 
-        ViewGameWinManager vgwm = this.ViewGameWin.GetComponent<ViewGameWinManager>();
-        vgwm.SetTitle(GamePlayerProfile.CurrentLevelTitle);
-        vgwm.SetProgress(LevelProgressInt);
-        vgwm.SetCoinAddNum(this.levelRecord.AddCoinNum);
-        vgwm.SetCrownNum(this.levelRecord.CrownCollectionNum);
-        vgwm.SetDiamondNum(this.levelRecord.DiamondCollectionNum);
+        ViewGameWinManager viewGameWinManager = this.ViewGameWin.GetComponent<ViewGameWinManager>();
+        viewGameWinManager.SetTitle(GamePlayerProfile.CurrentLevelTitle);
+        viewGameWinManager.SetProgress(LevelProgressInt);
+        viewGameWinManager.SetCoinAddNum(this.levelRecord.AddCoinNum);
+        viewGameWinManager.SetCrownNum(this.levelRecord.CrownCollectionNum);
+        viewGameWinManager.SetDiamondNum(this.levelRecord.DiamondCollectionNum);
     }
 
     /// <summary>
@@ -582,9 +582,9 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
 
     private void ViewGameOverOnHome()
     {
-        GameObject fe = Instantiate(this.CanvasFadeEffect);
-        fe.GetComponent<FadeEffect>().SceneName = "Main Menu";
-        fe.GetComponent<FadeEffect>().FadeColor = GamePlayerProfile.CurrentLevelColor;
+        GameObject fadeEffect = Instantiate(this.CanvasFadeEffect);
+        fadeEffect.GetComponent<FadeEffect>().SceneName = "Main Menu";
+        fadeEffect.GetComponent<FadeEffect>().FadeColor = GamePlayerProfile.CurrentLevelColor;
         System.GC.Collect();
     }
 
@@ -601,18 +601,18 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
 
     private void ViewGameWinOnHome()
     {
-        GameObject fe = Instantiate(this.CanvasFadeEffect);
-        fe.GetComponent<FadeEffect>().SceneName = "Main Menu";
-        fe.GetComponent<FadeEffect>().FadeColor = GamePlayerProfile.CurrentLevelColor;
+        GameObject fadeEffect = Instantiate(this.CanvasFadeEffect);
+        fadeEffect.GetComponent<FadeEffect>().SceneName = "Main Menu";
+        fadeEffect.GetComponent<FadeEffect>().FadeColor = GamePlayerProfile.CurrentLevelColor;
         System.GC.Collect();
     }
 
     private void ViewGameWinOnNext()
     {
         GamePlayerProfile.CurrentLevelIndex++;
-        GameObject fe = Instantiate(this.CanvasFadeEffect);
-        fe.GetComponent<FadeEffect>().SceneName = "Main Menu";
-        fe.GetComponent<FadeEffect>().FadeColor = GamePlayerProfile.CurrentLevelColor;
+        GameObject fadeEffect = Instantiate(this.CanvasFadeEffect);
+        fadeEffect.GetComponent<FadeEffect>().SceneName = "Main Menu";
+        fadeEffect.GetComponent<FadeEffect>().FadeColor = GamePlayerProfile.CurrentLevelColor;
         System.GC.Collect();
     }
 
@@ -666,8 +666,8 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.crownConsumeRecord[2] = 0;
 
         // 1.Crown
-        GameObject[] list = GameObject.FindGameObjectsWithTag("Crown");
-        foreach (GameObject thing in list)
+        GameObject[] crowns = GameObject.FindGameObjectsWithTag("Crown");
+        foreach (GameObject thing in crowns)
         {
             Destroy(thing);
         }
@@ -705,15 +705,15 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.SetMainCameraRotation();
 
         // 5.Diamond
-        GameObject[] list2 = GameObject.FindGameObjectsWithTag("Diamond");
-        foreach (GameObject thing in list2)
+        GameObject[] diamonds = GameObject.FindGameObjectsWithTag("Diamond");
+        foreach (GameObject thing in diamonds)
         {
             Destroy(thing);
         }
 
         // 6.Ripples
-        GameObject[] list3 = GameObject.FindGameObjectsWithTag("Ripples");
-        foreach (GameObject thing in list3)
+        GameObject[] ripples = GameObject.FindGameObjectsWithTag("Ripples");
+        foreach (GameObject thing in ripples)
         {
             Destroy(thing);
         }
@@ -735,11 +735,11 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.NextStep = Steps[Steps.Count - 1];
 
         // 8.WaterBrightFXs
-        Vector3 reDirect = this.WaterBrightFXs[0].transform.position;
-        reDirect.x = player.transform.position.x - WaterBrightFXLong * 0.5f;
-        this.WaterBrightFXs[0].transform.position = reDirect;
-        reDirect.x = player.transform.position.x + WaterBrightFXLong * 0.5f;
-        this.WaterBrightFXs[1].transform.position = reDirect;
+        Vector3 waterBrightFxPosition = this.WaterBrightFXs[0].transform.position;
+        waterBrightFxPosition.x = player.transform.position.x - WaterBrightFXLong * 0.5f;
+        this.WaterBrightFXs[0].transform.position = waterBrightFxPosition;
+        waterBrightFxPosition.x = player.transform.position.x + WaterBrightFXLong * 0.5f;
+        this.WaterBrightFXs[1].transform.position = waterBrightFxPosition;
         this.currentWaterBrightFXIndex = 1;
 
         // 9.HillGroups
@@ -862,8 +862,7 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.ProgressText.text = string.Format("{0:F1}%", newLevelProgress * 100f);
 
         // 進度不低於已通過的檢查點
-        int newProgressValue;
-        newProgressValue = Mathf.FloorToInt(newLevelProgress * 100f);
+        int newProgressValue = Mathf.FloorToInt(newLevelProgress * 100f);
         if ((this.checkpointSnapshoot.MileStoneIndex + 1) * 25f > newLevelProgress * 100f)
         {
             newProgressValue = (this.checkpointSnapshoot.MileStoneIndex + 1) * 25;
@@ -900,8 +899,8 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.diamongCounter = 0;
 
         // 1.Crown
-        GameObject[] list = GameObject.FindGameObjectsWithTag("Crown");
-        foreach (GameObject thing in list)
+        GameObject[] crowns = GameObject.FindGameObjectsWithTag("Crown");
+        foreach (GameObject thing in crowns)
         {
             thing.SetActive(false); // Hide game object work aroud https://fogbugz.unity3d.com/default.asp?683607_9if68
             Destroy(thing);
@@ -939,15 +938,15 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.SetMainCameraRotation();
 
         // 5.Diamond
-        GameObject[] list2 = GameObject.FindGameObjectsWithTag("Diamond");
-        foreach (GameObject thing in list2)
+        GameObject[] diamonds = GameObject.FindGameObjectsWithTag("Diamond");
+        foreach (GameObject thing in diamonds)
         {
             Destroy(thing);
         }
 
         // 6.Ripples
-        GameObject[] list3 = GameObject.FindGameObjectsWithTag("Ripples");
-        foreach (GameObject thing in list3)
+        GameObject[] ripples = GameObject.FindGameObjectsWithTag("Ripples");
+        foreach (GameObject thing in ripples)
         {
             Destroy(thing);
         }
@@ -967,11 +966,11 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.NextStep = Steps[Steps.Count - 1];
 
         // 8.WaterBrightFXs
-        Vector3 reDirect = this.WaterBrightFXs[0].transform.position;
-        reDirect.x = player.transform.position.x - WaterBrightFXLong * 0.5f;
-        this.WaterBrightFXs[0].transform.position = reDirect;
-        reDirect.x = player.transform.position.x + WaterBrightFXLong * 0.5f;
-        this.WaterBrightFXs[1].transform.position = reDirect;
+        Vector3 waterBrightFxPosition = this.WaterBrightFXs[0].transform.position;
+        waterBrightFxPosition.x = player.transform.position.x - WaterBrightFXLong * 0.5f;
+        this.WaterBrightFXs[0].transform.position = waterBrightFxPosition;
+        waterBrightFxPosition.x = player.transform.position.x + WaterBrightFXLong * 0.5f;
+        this.WaterBrightFXs[1].transform.position = waterBrightFxPosition;
         this.currentWaterBrightFXIndex = 1;
 
         // 9.HillGroups
@@ -1068,9 +1067,9 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         if (this.player.transform.position.x > this.WaterBrightFXs[currentWaterBrightFXIndex].transform.position.x - WaterBrightFXLong * 0.5f + 50f)
         {
             this.currentWaterBrightFXIndex = 1 - this.currentWaterBrightFXIndex;
-            Vector3 temp = this.WaterBrightFXs[currentWaterBrightFXIndex].transform.position;
-            temp.x += WaterBrightFXLong * 2f;
-            this.WaterBrightFXs[currentWaterBrightFXIndex].transform.position = temp;
+            Vector3 position = this.WaterBrightFXs[currentWaterBrightFXIndex].transform.position;
+            position.x += WaterBrightFXLong * 2f;
+            this.WaterBrightFXs[currentWaterBrightFXIndex].transform.position = position;
         }
     }
 
