@@ -14,7 +14,7 @@ public class ViewGameWinManager : MonoBehaviour
     //滑动条
     private Slider sliderProgress;
     private Text textProgress;
-    private GameObject perfactFlag; //新记录标记
+    private GameObject perfectFlag; //新记录标记
 
     //gem组件
     private Text textCoinNum;
@@ -46,7 +46,7 @@ public class ViewGameWinManager : MonoBehaviour
         textTitle = transform.Find("TextTitle").GetComponent<Text>();
 
         sliderProgress = transform.Find("SliderProgress").GetComponent<Slider>();
-        perfactFlag = transform.Find("SliderProgress/NewRecordFlag").gameObject;
+        perfectFlag = transform.Find("SliderProgress/NewRecordFlag").gameObject;
         textProgress = transform.Find("SliderProgress/TextProgress").GetComponent<Text>();
 
         textCoinNum = transform.Find("TextCoinNum").GetComponent<Text>();
@@ -61,7 +61,7 @@ public class ViewGameWinManager : MonoBehaviour
         crownImages[1] = transform.Find("RawImage (2)/Crown2").gameObject;
         crownImages[2] = transform.Find("RawImage (2)/Crown3").gameObject;
 
-        perfactFlag.SetActive(false);
+        perfectFlag.SetActive(false);
 
         panelMaskImage = transform.Find("PanelMask").GetComponent<Image>();
         Color levelColor = GamePlayerProfile.CurrentLevelColor;
@@ -84,7 +84,7 @@ public class ViewGameWinManager : MonoBehaviour
         textCoinNum.text = string.Format("+{0:D}", addCoinNum);
         textCrownNum.text = string.Format("{0:D}/{1:D}", crownNum, GamePlayerProfile.CrownTotalCount);
 
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < crownImages.Length; i++)
         {
             if (i < crownNum)
             {
@@ -99,13 +99,13 @@ public class ViewGameWinManager : MonoBehaviour
             }
         }
 
-        if (crownNum >= 3)
+        if (crownNum >= GamePlayerProfile.CrownTotalCount)
         {
-            perfactFlag.SetActive(true);
+            perfectFlag.SetActive(true);
         }
         else
         {
-            perfactFlag.SetActive(false);
+            perfectFlag.SetActive(false);
         }
     }
 
