@@ -104,7 +104,7 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
 
     private float StartPositionX; //起點X座標
     private Vector3 StartPosition; //起點位置
-    private int diamongCounter; //目前段落已產生的寶石數量
+    private int diamondCounter; //目前段落已產生的寶石數量
     private int currentLeafGroupIndex; //目前樹葉群組索引
     private Vector3 LastLeavesCreatePoint; //最後生成樹葉的位置
     private int currentHillGroupIndex; //目前山丘群組索引
@@ -660,7 +660,7 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.levelRecord.LevelProgress = 0f;
         this.levelRecord.IsNewRecord = false;
         this.levelRecord.PlayerPosition.x = this.StartPositionX;
-        this.diamongCounter = 0;
+        this.diamondCounter = 0;
         this.crownConsumeRecord[0] = 0;
         this.crownConsumeRecord[1] = 0;
         this.crownConsumeRecord[2] = 0;
@@ -896,7 +896,7 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
     {
         this.crownConsumeRecord[checkpointSnapshoot.MileStoneIndex] = -1; //因為下面的.CrownCollectionNum會加1所以要設定-1
         this.levelRecord = checkpointSnapshoot.LevelRecord;
-        this.diamongCounter = 0;
+        this.diamondCounter = 0;
 
         // 1.Crown
         GameObject[] crowns = GameObject.FindGameObjectsWithTag("Crown");
@@ -1287,11 +1287,11 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
         this.Steps.Add(step);
 
         //產生寶石
-        if (this.diamongCounter < SegmentDiamondNum && MileStoneDistance * (diamongCounter + 1) / (SegmentDiamondNum + 1) < newStepOriginPosition.x - this.checkpointSnapshoot.MileStonePosition.x)
+        if (this.diamondCounter < SegmentDiamondNum && MileStoneDistance * (diamondCounter + 1) / (SegmentDiamondNum + 1) < newStepOriginPosition.x - this.checkpointSnapshoot.MileStonePosition.x)
         {
             Vector3 dps = step.GetComponent<StepManager>().GetDiamondPosition();
             Instantiate(this.DiamondObj, dps, this.DiamondObj.transform.rotation);
-            this.diamongCounter++;
+            this.diamondCounter++;
         }
     }
 
@@ -1357,7 +1357,7 @@ public class LevelSpringManager : MonoBehaviour, ILevelManager
     /// </summary>
     private void SetGameSegmentPara()
     {
-        this.diamongCounter = 0;
+        this.diamondCounter = 0;
 
         if (this.NextMileStoneIndex == 0) // 設置第一段落
         {

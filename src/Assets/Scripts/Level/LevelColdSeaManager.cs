@@ -94,7 +94,7 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
     private int NextMileStoneIndex;
     private int LevelProgressInt;
     private LevelRecord levelRecord;
-    private int diamongCounter;
+    private int diamondCounter;
 
     private LevelSnapshoot checkpointSnapshoot;
     private int[] crownConsumeRecord = new int[3];
@@ -453,7 +453,7 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
         levelRecord.LevelProgress = 0;
         levelRecord.IsNewRecord = false;
         levelRecord.PlayerPosition.x = StartPositionX;
-        diamongCounter = 0;
+        diamondCounter = 0;
         crownConsumeRecord[0] = crownConsumeRecord[1] = crownConsumeRecord[2] = 0;
 
         GameObject[] crowns = GameObject.FindGameObjectsWithTag("Crown");
@@ -744,7 +744,7 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
         crownConsumeRecord[checkpointSnapshoot.MileStoneIndex] = -1; // remove this row if you want crown can be consume infinity
 
         levelRecord = checkpointSnapshoot.LevelRecord;
-        diamongCounter = 0;
+        diamondCounter = 0;
 
         GameObject[] crowns = GameObject.FindGameObjectsWithTag("Crown");
         foreach (GameObject t in crowns)
@@ -1087,11 +1087,11 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
         Steps.Add(step);
 
         // 添加钻石,钻石均匀分布在里程碑间
-        if (diamongCounter < SegmentDiamondNum && MileStoneDistance * (diamongCounter + 1) / (SegmentDiamondNum + 1) < birthPosition.x - checkpointSnapshoot.MileStonePosition.x)
+        if (diamondCounter < SegmentDiamondNum && MileStoneDistance * (diamondCounter + 1) / (SegmentDiamondNum + 1) < birthPosition.x - checkpointSnapshoot.MileStonePosition.x)
         {
             Vector3 diamondPosition = step.GetComponent<StepManager>().GetDiamondPosition();
             Instantiate(DiamondObj, diamondPosition, DiamondObj.transform.rotation);
-            diamongCounter++;
+            diamondCounter++;
         }
     }
 
@@ -1148,7 +1148,7 @@ public class LevelColdSeaManager : MonoBehaviour, ILevelManager
 
     private void SetGameSegmentPara()
     {
-        diamongCounter = 0;
+        diamondCounter = 0;
         StepDistanceAverage = 12;
         StepDistanceVoice = 6;
         StepHeightAverage = 0;

@@ -31,8 +31,8 @@ public class MainMenuManager : MonoBehaviour {
 
 	private static MainMenuManager instance;
 
-	private bool isFinggerMove = false;
-	private float finggerDownPositionX;
+	private bool isFingerMove = false;
+	private float fingerDownPositionX;
 	private Vector3 cameraOriginalPos;
 	private MenuCameraMove menuCamera;
 
@@ -64,7 +64,7 @@ public class MainMenuManager : MonoBehaviour {
 	void Start () {
 		Time.timeScale = 1f;
 		Input.multiTouchEnabled = false;
-		isFinggerMove = false;
+		isFingerMove = false;
 		IsPlayingSceneFade = false;
 
 		Lean.Localization.LeanLocalization.CurrentLanguage = GamePlayerProfile.UILanguage.ToString ();
@@ -87,11 +87,11 @@ public class MainMenuManager : MonoBehaviour {
 			return;
 		}
 
-		if (isFinggerMove) {
+		if (isFingerMove) {
 			float speedMultiple = screenDrag;
 			if (menuCamera.transform.position.x > (minLevelPositionX - (levelInterval * 0.3f))) {
 				if (menuCamera.transform.position.x < (maxLevelPositionX + (levelInterval * 0.3f))) {
-					float movedX = Lean.Touch.LeanTouch.Fingers [0].ScreenPosition.x - finggerDownPositionX;
+					float movedX = Lean.Touch.LeanTouch.Fingers [0].ScreenPosition.x - fingerDownPositionX;
 					movedX = -movedX * speedMultiple;
 					Vector3 actPos = this.transform.position;
 					actPos.x = cameraOriginalPos.x + movedX;
@@ -260,23 +260,23 @@ public class MainMenuManager : MonoBehaviour {
 			return;
 		}
 
-		isFinggerMove = true;
-		finggerDownPositionX = finger.ScreenPosition.x;
+		isFingerMove = true;
+		fingerDownPositionX = finger.ScreenPosition.x;
 		cameraOriginalPos = this.transform.position;
 
 		menuCamera.ResetSlide ();
 	}
 
 	private void OnFingerUp(Lean.Touch.LeanFinger finger){
-		if (!isFinggerMove) {
+		if (!isFingerMove) {
 			return;
 		}
-		isFinggerMove = false;
+		isFingerMove = false;
 		if (finger.Age < 0.000001f) {
 			return;
 		}
 
-		float movedX = Lean.Touch.LeanTouch.Fingers [0].ScreenPosition.x - finggerDownPositionX;
+		float movedX = Lean.Touch.LeanTouch.Fingers [0].ScreenPosition.x - fingerDownPositionX;
 		float speed = (movedX * -screenDrag) / finger.Age;
 
 		menuCamera.StartSlide (new Vector3 (speed, 0f, 0f));

@@ -114,27 +114,27 @@ public class StepManager : MonoBehaviour {
     /// <returns></returns>
     public Vector3 GetDiamondPosition()
     {
-        Vector3 targetPostion = transform.position;
+        Vector3 diamondPosition = transform.position;
         
         if (StepType == (int)StepType1.Normal ||
             StepType == (int)StepType1.Swing ||
             StepType == (int)StepType1.NormalRed)
         {
-            targetPostion.y = 1.5f;
-            targetPostion.x -= 2;
+            diamondPosition.y = 1.5f;
+            diamondPosition.x -= 2;
         }
         else if (StepType == (int)StepType1.UpDown)
         {
-            targetPostion.y = 3;
-            targetPostion.x -= 2;
+            diamondPosition.y = 3;
+            diamondPosition.x -= 2;
         }
         else if (StepType == (int)StepType1.SpikeweedNor)
         {
-            targetPostion.y = 1.5f;
-            targetPostion.x -= 2;
+            diamondPosition.y = 1.5f;
+            diamondPosition.x -= 2;
         }
         
-        return targetPostion;
+        return diamondPosition;
     }
 
     private void MakeShadow()        
